@@ -72,6 +72,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
             // 
             // _parentGroupBox
             // 
+            this._parentGroupBox.Controls.Add(this.buttonAddToFavorites);
             this._parentGroupBox.Controls.Add(this._removeAllButton);
             this._parentGroupBox.Controls.Add(this._removeButton);
             this._parentGroupBox.Controls.Add(this.selectedFieldsPanel);

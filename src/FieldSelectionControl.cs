@@ -49,7 +49,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
 
             InitializeFieldSourceDropList();
 
-            System.Resources.ComponentResourceManager resources = new System.Resources.ComponentResourceManager(typeof(Talrotro.OfficeTools.FieldsSearchTool.FieldSelectionControl));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Talrotro.OfficeTools.FieldsSearchTool.FieldSelectionControl));
 				
             // The resource size is read only to log it beside the actual client size.
             Size orgSize = (Size)resources.GetObject("talrotroFieldsControl.Size");
@@ -174,7 +174,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
 
         public event EventHandler StateUpdate;
 
-        public Talrotro.OfficeTools.UIProcess.TalrotroFieldsControl.WIZARD_PATH WizardPath {
+        public Talrotro.OfficeTools.FieldsSearchTool.TalrotroFieldsControl.WIZARD_PATH WizardPath {
             get {
                 return talrotroFieldsControl.GetWizardPath();
             }

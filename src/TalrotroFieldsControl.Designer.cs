@@ -127,6 +127,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 			// 
 			this.tabControlSearchResult.Controls.Add(this.tabPageCategory);
 			this.tabControlSearchResult.Controls.Add(this.tabPageList);
+			this.tabControlSearchResult.Controls.Add(this.tabPageFavorites);
 			resources.ApplyResources(this.tabControlSearchResult, "tabControlSearchResult");
 			this.tabControlSearchResult.Name = "tabControlSearchResult";
 			this.tabControlSearchResult.SelectedIndex = 0;

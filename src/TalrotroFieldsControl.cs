@@ -19,6 +19,8 @@ using FieldInfo = Talrotro.Api.FavoriteFieldsProxyService.FieldInfo;
 
 namespace Talrotro.OfficeTools.FieldsSearchTool
 {
+    using Resources = Properties.Resources;
+
     public partial class TalrotroFieldsControl : UserControl
     {
         private const int HWND_TOPMOST = -1;
@@ -228,7 +230,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                         TreeNode[] fieldNodes = fieldCategoryNodes[0].Nodes.Find(favEventArgs.UpdatedFields[0].mnemonic, false);
                         if (fieldNodes != null && fieldNodes.Length != 0)
                         {
-                            treeViewFavorites.Nodes.Remove(fieldNodes[0]);
+                            fieldCategoryNodes[0].Nodes.Remove(fieldNodes[0]);
                             ProcessUpdateFieldListEvent(favEventArgs);
                         }
                     }
