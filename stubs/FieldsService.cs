@@ -210,7 +210,7 @@ namespace Talrotro.Api.FieldsProxy
         {
             string path = Environment.GetEnvironmentVariable("FIELDS_CATALOGUE");
             if (string.IsNullOrEmpty(path))
-                path = Path.Combine(Path.GetDirectoryName(typeof(FieldsService).Assembly.Location), "FieldsCatalogue.xml");
+                path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(FieldsService).Assembly.CodeBase).LocalPath), "FieldsCatalogue.xml");
             var catalogue = new Catalogue();
             catalogue.Top = LoadCategory(XDocument.Load(path).Root, null, catalogue);
             return catalogue;
