@@ -790,7 +790,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             // sent only for a real choice.
             if(comboBoxSecurity.SelectedIndex > 0)
                 fieldsSearchSpec.security = comboBoxSecurity.SelectedItem.ToString();
-            fieldsSearchSpec.BaseSearchSpec.RootCategory = _searchState.CurrentCategory;
 			SetContentFilter(fieldsSearchSpec.BaseSearchSpec);
 
 			fieldsSearchSpec.BaseSearchSpec.Markets = new MarketSpecification[_multiYellowKeyPicker.CheckedYellowKeys.Count];

@@ -55,10 +55,16 @@ namespace Talrotro.OfficeTools.DataModel
         public IEnumerable<string> CategoryNames => _categories.Keys;
 
         /// <summary>
-        /// Adds an empty list loaded from the service.
+        /// Adds an empty list loaded from the service; a list already held (the lists are asked
+        /// for again while the store was empty) only takes the identifier.
         /// </summary>
         public void AddCategory(string name, string listIdentifier)
         {
+            if (_categories.ContainsKey(name))
+            {
+                RegisterListIdentifier(name, listIdentifier);
+                return;
+            }
             var item = new FavoriteFieldsItem { ListIdentifier = listIdentifier };
             _categories[name] = item;
             Raise(FavoriteFieldsModelAction.Add, name, item, null, false);

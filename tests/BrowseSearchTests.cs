@@ -1,0 +1,155 @@
+namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Windows.Forms;
+    using Talrotro.Api.FieldsProxy;
+    using Xunit;
+
+    /// <summary>
+    /// The fields service as the Category and List tabs use it: browsing the category tree, text
+    /// search with paging, a field's description, and the service being down.
+    /// </summary>
+    public class BrowseSearchTests : UiTest
+    {
+        private const string NoMatches = "No matches for entered search criteria";
+
+        private FieldsSearchTool _tool;
+
+        private TreeView Tree => Find<TreeView>(_tool, "_categorizedFieldsTree");
+
+        private DataGridView Grid => Find<DataGridView>(Find<FieldSearchResultList>(_tool, "fieldSearchResultList1"), "dataGridView1");
+
+        [Fact]
+        public void ExpandingCategoryLoadsItsChildrenOnceAndEnablesAddAllForFields()
+        {
+            _tool = StartTool();
+            TreeNode pricing = Expand(Tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Pricing"));
+            Assert.Equal(new[] { "Intraday Prices", "Closing Prices", "Price Performance" }, pricing.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Tree.SelectedNode = pricing;
+            Assert.False(Find<Button>(_tool, "_addAllButton").Enabled);
+
+            TreeNode intraday = Expand(pricing.Nodes[0]);
+            intraday.Collapse();
+            Expand(intraday);
+            Assert.Equal(9, intraday.Nodes.Count);
+            Assert.All(intraday.Nodes.Cast<TreeNode>(), n => Assert.IsType<FieldIdentity>(n.Tag));
+            Tree.SelectedNode = intraday;
+            Assert.True(Find<Button>(_tool, "_addAllButton").Enabled);
+        }
+
+        [Fact]
+        public void SelectingFieldShowsItsExtendedDescriptionAfterTheAvailabilityLine()
+        {
+            _tool = StartTool();
+            TreeNode intraday = Expand(Expand(Tree.Nodes[0]).Nodes[0]);
+            Tree.SelectedNode = intraday.Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("[PX_LAST]"));
+            TextBox description = Find<TextBox>(_tool, "_extendedDescriptionText");
+            WaitFor(() => description.Text.Length > 0);
+            Assert.StartsWith("Available as Historical or Real-Time field" + Environment.NewLine + "Last price for the security.", description.Text);
+        }
+
+        [Fact]
+        public void EnterListsMatchesWithTypesAndFiltersTheTree()
+        {
+            _tool = StartTool();
+            Search("volume");
+            Assert.Same(Find<TabPage>(_tool, "tabPageList"), Find<TabControl>(_tool, "tabControlSearchResult").SelectedTab);
+            Assert.Equal(new[] { "VOLUME", "VWAP" }, Column("ColMnemonic"));
+            Assert.Equal(new[] { "Volume", "Volume Weighted Average Price" }, Column("ColName"));
+            Assert.Equal(new[] { "Realtime", "Historical" }, (List<string>)Grid.Rows[0].Cells["ColFieldType"].Value);
+            Assert.Equal(new[] { "Pricing" }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        }
+
+        [Fact]
+        public void ScrollingToTheBottomFetchesTheNextPageOnce()
+        {
+            _tool = StartTool();
+            Search("price");
+            Assert.Equal(20, Grid.Rows.Count);
+            ScrollToBottom();
+            ScrollToBottom();
+            WaitFor(() => Grid.Rows.Count > 20 && Find<TextBox>(_tool, "_searchText").Enabled);
+            ScrollToBottom();
+            Pump(500);
+            Assert.Equal(27, Grid.Rows.Count);
+            Assert.Equal(27, Column("ColMnemonic").Distinct().Count());
+        }
+
+        [Fact]
+        public void TextMatchingNothingShowsNoMatches()
+        {
+            _tool = StartTool();
+            Search("zzqx");
+            Assert.Equal(new[] { NoMatches }, Column("ColName"));
+            Assert.Equal(new[] { NoMatches }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+        }
+
+        [Fact]
+        public void UnreadableCatalogueShowsErrorOnceAndDisablesSearching()
+        {
+            Environment.SetEnvironmentVariable("FIELDS_CATALOGUE", Path.Combine(FavoritesDir, "missing.xml"));
+            _tool = StartTool();
+            WaitFor(() => MessageBoxes.Count > 0);
+            Assert.Equal("Field Search: The list of fields matching your Search Criteria is not available. This could be due to some technical issue. Please try again later",
+                MessageBoxes.Single());
+            Assert.StartsWith("The list of fields matching", Column("ColName").Single());
+            Assert.False(Find<TextBox>(_tool, "_searchText").Enabled);
+            Assert.False(Find<Button>(_tool, "_searchButton").Enabled);
+
+            Find<Button>(_tool, "_resetButton").PerformClick();
+            Pump(500);
+            Assert.Single(MessageBoxes);
+            Assert.False(Find<TextBox>(_tool, "_searchText").Enabled);
+        }
+
+        [Fact]
+        public void SearchIsNotLimitedToTheCategoryLastBrowsed()
+        {
+            _tool = StartTool();
+            Expand(Expand(Tree.Nodes[0]).Nodes[0]);
+            Search("yield");
+            Assert.Equal(new[] { "YLD_YTM_MID", "TSY_AUCT_HIGH_YLD" }, Column("ColMnemonic"));
+
+            Search("price");
+            Expand(Tree.Nodes[0]);
+            ScrollToBottom();
+            WaitFor(() => Grid.Rows.Count > 20 || Find<TextBox>(_tool, "_searchText").Enabled);
+            Pump(500);
+            Assert.Equal(27, Grid.Rows.Count);
+        }
+
+        /// <summary>
+        /// Expands the category node and waits until its children have come from the service.
+        /// </summary>
+        private TreeNode Expand(TreeNode node)
+        {
+            node.Expand();
+            WaitFor(() => node.Nodes.Count > 0 && !(node.Nodes[0].Tag is string) && Find<TextBox>(_tool, "_searchText").Enabled);
+            return node;
+        }
+
+        /// <summary>
+        /// Types the text and presses Enter in the search box, then waits for both answers.
+        /// </summary>
+        private void Search(string text)
+        {
+            TextBox box = Find<TextBox>(_tool, "_searchText");
+            box.Text = text;
+            Call(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
+            WaitFor(() => box.Enabled && Grid.Rows.Count > 0 && Tree.Nodes.Count > 0 && Tree.Nodes[0].Name != "Prime");
+        }
+
+        private void ScrollToBottom()
+        {
+            Call(Grid, "OnScroll", new ScrollEventArgs(ScrollEventType.SmallIncrement, Grid.Rows.Count - 1, ScrollOrientation.VerticalScroll));
+        }
+
+        private string[] Column(string name)
+        {
+            return Grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[name].Value)).ToArray();
+        }
+    }
+}
