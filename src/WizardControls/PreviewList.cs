@@ -1,8 +1,10 @@
 namespace WizardControls
 {
     using System;
+    using System.Collections;
     using System.Data;
     using System.Drawing;
+    using System.Linq;
     using System.Windows.Forms;
 
     /// <summary>
@@ -33,6 +35,25 @@ namespace WizardControls
         /// The last row in view.
         /// </summary>
         public int BottomIndex => Math.Min(Items.Count, TopIndex + ClientSize.Height / ItemHeight) - 1;
+
+        /// <summary>
+        /// Keeps the top row and the selection when the bound table changes, as when the next page
+        /// of rows comes in; rebuilding the items would otherwise scroll back to the first row.
+        /// </summary>
+        protected override void SetItemsCore(IList value)
+        {
+            int top = TopIndex;
+            int[] selected = SelectedIndices.Cast<int>().ToArray();
+            base.SetItemsCore(value);
+            foreach (int index in selected.Where(i => i < Items.Count && !GetSelected(i)))
+                SetSelected(index, true);
+            if (top < Items.Count)
+                TopIndex = top;
+            // Mono can leave the last row in view counted from the first row; a fresh layout
+            // counts it again from the top row and repaints.
+            BeginUpdate();
+            EndUpdate();
+        }
 
         protected override void OnDrawItem(DrawItemEventArgs e)
         {

@@ -86,8 +86,19 @@ namespace Talrotro.OfficeTools.DataModel.Charts
         public MultiSecurityDefinitionItems MultiSecurityDefinitionItems { get; } = new MultiSecurityDefinitionItems();
     }
 
+    /// <summary>
+    /// The spread or ratio of two securities. The selection lists the pair of the first item and
+    /// keeps each security's fields in the item at its place in that list, so the pair goes in the
+    /// first item and the second security has an item of its own.
+    /// </summary>
     public class TwoSecuritySpreadRatioModel : IMultiSecurityDefinitionItemsModel
     {
+        public TwoSecuritySpreadRatioModel(Security security1, Security security2)
+        {
+            MultiSecurityDefinitionItems.Add(new MultiSecurityDefinitionItem(security1, security2));
+            MultiSecurityDefinitionItems.Add(new MultiSecurityDefinitionItem(security2));
+        }
+
         public MultiSecurityDefinitionItems MultiSecurityDefinitionItems { get; } = new MultiSecurityDefinitionItems();
     }
 
