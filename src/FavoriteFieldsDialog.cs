@@ -26,7 +26,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             MaximizeBox = false;
             MinimizeBox = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new System.Drawing.Size(320, 108);
             _nameCombo.Items.AddRange(model.CategoryNames.Cast<object>().ToArray());
             _nameCombo.TextChanged += (sender, e) => UpdateState();
