@@ -399,7 +399,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             IField selectedField = null;
             if (e != null)
             {
-                selectedField = (IField)e.Item.Tag;
+                selectedField = (IField)(e.IsSelected ? e.Item : listViewReactives.SelectedItems[0]).Tag;
             }
 
             UpdateSelectedFieldList(listViewReactives.SelectedItems);
@@ -467,7 +467,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 ClearSelectedField();
                 return;
             }
-            var selectedField = (IField) e.Item.Tag;
+            var selectedField = (IField) (e.IsSelected ? e.Item : listViewOverrides.SelectedItems[0]).Tag;
 
             UpdateSelectedFieldList(listViewOverrides.SelectedItems);
 

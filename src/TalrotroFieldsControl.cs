@@ -1494,7 +1494,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             if (tabControlSearchResult.SelectedIndex == 3)
                 _marketDropDownButton.Enabled = false;
             else
-                _marketDropDownButton.Enabled = true;
+                _marketDropDownButton.Enabled = !(isBestCall || _disableMarketDropDownButton);
         }
 
         private void fieldSearchResultList1_SelectedResult(IField field)

@@ -152,6 +152,8 @@ namespace Talrotro.Api.FieldsProxy
                 return false;
             if (spec.ContentFilter != null && spec.ContentFilter.Length > 0 && !spec.ContentFilter.Any(field.Content.Contains))
                 return false;
+            if (!string.IsNullOrEmpty(spec.customizationId) && !field.Customizations.Contains(spec.customizationId))
+                return false;
             FilterGroup group = spec.PropertyFilter;
             if (group?.filters == null || group.filters.Length == 0)
                 return true;
@@ -239,6 +241,7 @@ namespace Talrotro.Api.FieldsProxy
                     Types = new HashSet<string>(Words(child, "Types")),
                     Markets = new HashSet<Market>(Words(child, "Markets").Select(w => (Market)Enum.Parse(typeof(Market), w))),
                     Content = new HashSet<ContentFilter>(Words(child, "Content").Select(w => (ContentFilter)Enum.Parse(typeof(ContentFilter), w))),
+                    Customizations = new HashSet<string>(Words(child, "Customizations")),
                     Datasource = (ApiDatasource)Enum.Parse(typeof(ApiDatasource), (string)child.Attribute("Datasource") ?? "STANDARD"),
                     Properties = child.Elements("Property").Select(p => new KeyValuePair<string, string>(Required(p, "Id"), Required(p, "Value"))).ToList(),
                     Values = child.Elements("Value").ToDictionary(v => Required(v, "Security"), v => v.Value, StringComparer.OrdinalIgnoreCase),
@@ -285,6 +288,7 @@ namespace Talrotro.Api.FieldsProxy
             public HashSet<string> Types;
             public HashSet<Market> Markets;
             public HashSet<ContentFilter> Content;
+            public HashSet<string> Customizations;
             public ApiDatasource Datasource;
             public List<KeyValuePair<string, string>> Properties;
             public Dictionary<string, string> Values;

@@ -9,6 +9,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using System.Reflection;
     using System.Threading;
     using System.Windows.Forms;
+    using Talrotro.Api.FieldsProxy;
     using Talrotro.OfficeTools.CLRHost;
     using Xunit;
 
@@ -152,6 +153,48 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             MethodInfo info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 .First(m => m.Name == method && m.GetParameters().Length == args.Length);
             return info.Invoke(target, args);
+        }
+
+        /// <summary>
+        /// Replaces the fields service proxy of the view's TalrotroFieldsControl with one that hands
+        /// each category or field search spec to record before sending it on: the spec is built and
+        /// sent inside the control.
+        /// </summary>
+        protected static void RecordSearches(Control view, Action<object> record)
+        {
+            var control = view as TalrotroFieldsControl ?? Find<TalrotroFieldsControl>(view, "talrotroFieldsControl");
+            FieldInfo proxy = typeof(TalrotroFieldsControl).GetField("_desktopProxy", BindingFlags.Instance | BindingFlags.NonPublic);
+            proxy.SetValue(control, new RecordingProxy((IFieldsServiceProxy)proxy.GetValue(control), record));
+        }
+
+        private class RecordingProxy : IFieldsServiceProxy
+        {
+            private readonly IFieldsServiceProxy _inner;
+            private readonly Action<object> _record;
+
+            public RecordingProxy(IFieldsServiceProxy inner, Action<object> record)
+            {
+                _inner = inner;
+                _record = record;
+            }
+
+            public IAsyncResult BeginCategorySearch(CategorySearchSpecification spec, AsyncCallback callback, object state)
+            {
+                _record(spec);
+                return _inner.BeginCategorySearch(spec, callback, state);
+            }
+
+            public IAsyncResult BeginFieldsSearch(FieldsSearchSpecification spec, AsyncCallback callback, object state)
+            {
+                _record(spec);
+                return _inner.BeginFieldsSearch(spec, callback, state);
+            }
+
+            public IAsyncResult BeginFieldsLookup(FieldLookupSpecification spec, AsyncCallback callback, object state) => _inner.BeginFieldsLookup(spec, callback, state);
+            public FieldsServiceDesktopResponse EndCategorySearch(IAsyncResult result) => _inner.EndCategorySearch(result);
+            public FieldsServiceDesktopResponse EndFieldsSearch(IAsyncResult result) => _inner.EndFieldsSearch(result);
+            public FieldsServiceDesktopResponse EndFieldsLookup(IAsyncResult result) => _inner.EndFieldsLookup(result);
+            public void Dispose() => _inner.Dispose();
         }
 
         private class RecordingClient : IToolClient

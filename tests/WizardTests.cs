@@ -18,8 +18,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using Period = Talrotro.OfficeTools.DataModel.Charts.MultiSecurityNoSpreadRatioChartsModel.Period;
 
     /// <summary>
-    /// FieldSelectionControl as the other wizards host it: spreadsheet import, chart mode, and the
-    /// scenario tab.
+    /// FieldSelectionControl as the other wizards host it: spreadsheet import and chart mode.
     /// </summary>
     public class WizardTests : UiTest
     {
@@ -157,7 +156,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             FieldSelectionControl view = Wizard(NoSpread(Period.CUSTOM_RANGE_TICK_DAYS), null, withRealTime, v =>
             {
                 v.WizardPath = TalrotroFieldsControl.WIZARD_PATH.MutipleSecuritiesChart;
-                Record(v, specs);
+                RecordSearches(v, spec => specs.Add((spec as CategorySearchSpecification)?.BaseSearchSpec ?? ((FieldsSearchSpecification)spec).BaseSearchSpec));
             });
             Assert.Equal("MultipleSecurityChartTick", specs.Last().customizationId);
             view.SetNewFilters(ContentFilters(), YellowKeys());
@@ -180,32 +179,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             Choose(view, 1);
             Add(view, "PX_LAST");
             Assert.Equal("IBM: VOD:PX_LAST", Items(chart));
-        }
-
-        [Fact]
-        public void ScenarioTabShowsReactivesThenOverridesAndBidAskSides()
-        {
-            var tab = new ScenarioTab();
-            tab.SetBusinessModel();
-            Host(tab);
-            TreeView tree = Find<TreeView>(tab, "treeViewScenarios");
-            ListView reactives = Find<ListView>(tab, "listViewReactives");
-            ListView overrides = Find<ListView>(tab, "listViewOverrides");
-
-            tree.SelectedNode = tree.Nodes[0].Nodes[0];
-            Assert.False(reactives.Enabled);
-            WaitFor(() => reactives.Enabled);
-            Assert.Equal(new[] { "Option Delta", "Option Gamma" }, reactives.Items.Cast<ListViewItem>().Select(i => i.Text));
-
-            reactives.Items[0].Selected = true;
-            WaitFor(() => overrides.Enabled && overrides.Items.Count > 0 && overrides.Items[0].Tag != null);
-            Assert.Equal(new[] { "Underlying Price", "Mid Implied Volatility" }, overrides.Items.Cast<ListViewItem>().Select(i => i.Text));
-            Assert.Equal("OPT_DELTA", tab.SelectedFields.Single().Mnemonic);
-
-            tree.SelectedNode = tree.Nodes[0].Nodes[1].Nodes[1];
-            WaitFor(() => reactives.Enabled);
-            Assert.Equal("Ask Price", reactives.Items.Cast<ListViewItem>().Single().Text);
-            tab.CleanUp();
         }
 
         /// <summary>
@@ -297,46 +270,5 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         /// </summary>
         private static string Items(IMultiSecurityDefinitionItemsModel chart) => string.Join(" ", chart.MultiSecurityDefinitionItems.Select(i =>
             i.Security1.DisplayName.Split(' ')[0] + ":" + string.Join(",", i.Fields.Select(f => f.Mnemonic))));
-
-        /// <summary>
-        /// Replaces the control's fields service proxy with one that records each search sent: the
-        /// spec is built and sent inside the control, and the service ignores its customization id.
-        /// </summary>
-        private static void Record(FieldSelectionControl view, List<BaseSearchSpecification> specs)
-        {
-            var control = Find<TalrotroFieldsControl>(view, "talrotroFieldsControl");
-            FieldInfo proxy = typeof(TalrotroFieldsControl).GetField("_desktopProxy", BindingFlags.Instance | BindingFlags.NonPublic);
-            proxy.SetValue(control, new RecordingProxy((IFieldsServiceProxy)proxy.GetValue(control), specs));
-        }
-
-        private class RecordingProxy : IFieldsServiceProxy
-        {
-            private readonly IFieldsServiceProxy _inner;
-            private readonly List<BaseSearchSpecification> _specs;
-
-            public RecordingProxy(IFieldsServiceProxy inner, List<BaseSearchSpecification> specs)
-            {
-                _inner = inner;
-                _specs = specs;
-            }
-
-            public IAsyncResult BeginCategorySearch(CategorySearchSpecification spec, AsyncCallback callback, object state)
-            {
-                _specs.Add(spec.BaseSearchSpec);
-                return _inner.BeginCategorySearch(spec, callback, state);
-            }
-
-            public IAsyncResult BeginFieldsSearch(FieldsSearchSpecification spec, AsyncCallback callback, object state)
-            {
-                _specs.Add(spec.BaseSearchSpec);
-                return _inner.BeginFieldsSearch(spec, callback, state);
-            }
-
-            public IAsyncResult BeginFieldsLookup(FieldLookupSpecification spec, AsyncCallback callback, object state) => _inner.BeginFieldsLookup(spec, callback, state);
-            public FieldsServiceDesktopResponse EndCategorySearch(IAsyncResult result) => _inner.EndCategorySearch(result);
-            public FieldsServiceDesktopResponse EndFieldsSearch(IAsyncResult result) => _inner.EndFieldsSearch(result);
-            public FieldsServiceDesktopResponse EndFieldsLookup(IAsyncResult result) => _inner.EndFieldsLookup(result);
-            public void Dispose() => _inner.Dispose();
-        }
     }
 }

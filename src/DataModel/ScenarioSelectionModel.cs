@@ -118,12 +118,21 @@ namespace Talrotro.OfficeTools.DataModel
             };
             _proxy.BeginFieldsLookup(spec, result =>
             {
-                FieldsServiceDesktopResponse response = _proxy.EndFieldsLookup(result);
+                FieldsServiceDesktopResponse response;
+                try
+                {
+                    response = _proxy.EndFieldsLookup(result);
+                }
+                catch (Exception)
+                {
+                    // A failed lookup leaves its fields unknown, as when the service is down.
+                    response = null;
+                }
                 lock (_lock)
                 {
                     foreach (string mnemonic in missing)
                         _lookedUp[mnemonic] = null;
-                    foreach (ResponseItem item in response.ResponseItems ?? new ResponseItem[0])
+                    foreach (ResponseItem item in response?.ResponseItems ?? new ResponseItem[0])
                     {
                         var lookup = item.Item as FieldLookupResponse;
                         if (lookup != null)
