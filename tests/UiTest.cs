@@ -3,6 +3,7 @@
 namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
 {
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -10,6 +11,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using System.Threading;
     using System.Windows.Forms;
     using Talrotro.Api.FieldsProxy;
+    using Talrotro.Api.Metadata;
     using Talrotro.OfficeTools.CLRHost;
     using Xunit;
 
@@ -154,6 +156,17 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
                 .First(m => m.Name == method && m.GetParameters().Length == args.Length);
             return info.Invoke(target, args);
         }
+
+        /// <summary>
+        /// The content filter list as FieldsSearchTool_Load builds it with the parameters 1 3.
+        /// </summary>
+        protected static SortedList ContentFilters() => new SortedList(Enum.GetNames(typeof(ContentFilter)).ToDictionary(name => name));
+
+        /// <summary>
+        /// The yellow key list as FieldsSearchTool_Load builds it: every standard asset class.
+        /// </summary>
+        protected static SortedList YellowKeys() =>
+            new SortedList(YellowKeyListAdapter.ToStringArray(YellowKeyListAdapter.AllStandard).ToDictionary(key => key));
 
         /// <summary>
         /// Replaces the fields service proxy of the view's TalrotroFieldsControl with one that hands

@@ -4,10 +4,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Reflection;
     using System.Windows.Forms;
     using Talrotro.Api.FieldsProxy;
-    using Talrotro.Api.Metadata;
     using Talrotro.OfficeTools.DataModel;
     using Talrotro.OfficeTools.DataModel.Charts;
     using Talrotro.Util.Api.DataTypes;
@@ -104,7 +102,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         [Fact]
         public void MultipleSecuritiesChartWithRealTimeListsOnlyFieldsValidForItsPeriod()
         {
-            SortedList filters = Filters();
+            SortedList filters = ContentFilters();
             filters.Add("RealTime", "ADVANCEDSEARCH");
             var chart = new MultiSecurityNoSpreadRatioChartsModel { ChartPeriod = Period.CUSTOM_RANGE_TICK_DAYS };
             chart.MultiSecurityDefinitionItems.Add(new MultiSecurityDefinitionItem(new Security("IBM US Equity", "IBM US Equity")));
@@ -154,9 +152,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         {
             FieldSelectionControl view = Wizard();
             TreeNode pricing = Expand(view, Tree(view).Nodes[0]);
-            view.SetNewFilters(Filters(), YellowKeys());
+            view.SetNewFilters(ContentFilters(), YellowKeys());
             Assert.Same(pricing, Tree(view).Nodes[0]);
-            view.SetNewFilters(Filters(), new SortedList { { "Muni", "Muni" } });
+            view.SetNewFilters(ContentFilters(), new SortedList { { "Muni", "Muni" } });
             WaitForTree(view);
             Assert.Equal(new[] { "Pricing", "Fixed Income", "Custom Fields" }, Tree(view).Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.NotSame(pricing, Tree(view).Nodes[0]);
@@ -193,7 +191,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
                 if (spec is FieldsSearchSpecification fields)
                     _securitiesSent.Add(fields.security);
             });
-            filters = filters ?? Filters();
+            filters = filters ?? ContentFilters();
             view.Load += (sender, e) =>
             {
                 setUp?.Invoke(view);
@@ -208,11 +206,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             };
             return Host(view);
         }
-
-        private static SortedList Filters() => new SortedList(Enum.GetNames(typeof(ContentFilter)).ToDictionary(name => name));
-
-        private static SortedList YellowKeys() =>
-            new SortedList(YellowKeyListAdapter.ToStringArray(YellowKeyListAdapter.AllStandard).ToDictionary(key => key));
 
         private static TreeView Tree(Control view) => Find<TreeView>(view, "_categorizedFieldsTree");
 

@@ -5,10 +5,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using System.Windows.Forms;
     using Talrotro.Api.FieldsProxy;
-    using Talrotro.Api.Metadata;
     using Talrotro.OfficeTools.DataModel;
     using Talrotro.OfficeTools.DataModel.Charts;
     using Talrotro.OfficeTools.UIProcess;
@@ -206,11 +204,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             };
             return Host(view);
         }
-
-        private static SortedList ContentFilters() => new SortedList(Enum.GetNames(typeof(ContentFilter)).ToDictionary(name => name));
-
-        private static SortedList YellowKeys() =>
-            new SortedList(YellowKeyListAdapter.ToStringArray(YellowKeyListAdapter.AllStandard).ToDictionary(key => key));
 
         private static MultiSecurityNoSpreadRatioChartsModel NoSpread(Period period) =>
             Chart(new MultiSecurityNoSpreadRatioChartsModel { ChartPeriod = period }, Item(Ibm));
