@@ -170,6 +170,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
             // This is stored last, so the removal branch above always works on the previous
             // controller.
             selectedFieldsController = controller;
+            // The duplicate check, the lookup answers and the favourites read the shown tree control.
+            selectedFieldsTreeControl1 = controller as SelectedFieldsTreeControl ?? selectedFieldsTreeControl1;
         }
 
         public event EventHandler StateUpdate;
