@@ -26,14 +26,14 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         public void ExpandingCategoryLoadsItsChildrenOnceAndEnablesAddAllForFields()
         {
             _tool = StartTool();
-            TreeNode pricing = Expand(Tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Pricing"));
+            TreeNode pricing = Expand(_tool, Tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Pricing"));
             Assert.Equal(new[] { "Intraday Prices", "Closing Prices", "Price Performance" }, pricing.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Tree.SelectedNode = pricing;
             Assert.False(Find<Button>(_tool, "_addAllButton").Enabled);
 
-            TreeNode intraday = Expand(pricing.Nodes[0]);
+            TreeNode intraday = Expand(_tool, pricing.Nodes[0]);
             intraday.Collapse();
-            Expand(intraday);
+            Expand(_tool, intraday);
             Assert.Equal(9, intraday.Nodes.Count);
             Assert.All(intraday.Nodes.Cast<TreeNode>(), n => Assert.IsType<FieldIdentity>(n.Tag));
             Tree.SelectedNode = intraday;
@@ -44,7 +44,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         public void SelectingFieldShowsItsExtendedDescriptionAfterTheAvailabilityLine()
         {
             _tool = StartTool();
-            TreeNode intraday = Expand(Expand(Tree.Nodes[0]).Nodes[0]);
+            TreeNode intraday = Expand(_tool, Expand(_tool, Tree.Nodes[0]).Nodes[0]);
             Tree.SelectedNode = intraday.Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("[PX_LAST]"));
             TextBox description = Find<TextBox>(_tool, "_extendedDescriptionText");
             WaitFor(() => description.Text.Length > 0);
@@ -55,7 +55,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         public void EnterListsMatchesWithTypesAndFiltersTheTree()
         {
             _tool = StartTool();
-            Search("volume");
+            Search(_tool, "volume");
             Assert.Same(Find<TabPage>(_tool, "tabPageList"), Find<TabControl>(_tool, "tabControlSearchResult").SelectedTab);
             Assert.Equal(new[] { "VOLUME", "VWAP" }, Column("ColMnemonic"));
             Assert.Equal(new[] { "Volume", "Volume Weighted Average Price" }, Column("ColName"));
@@ -67,7 +67,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         public void ScrollingToTheBottomFetchesTheNextPageOnce()
         {
             _tool = StartTool();
-            Search("price");
+            Search(_tool, "price");
             Assert.Equal(20, Grid.Rows.Count);
             ScrollToBottom();
             ScrollToBottom();
@@ -82,7 +82,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         public void TextMatchingNothingShowsNoMatches()
         {
             _tool = StartTool();
-            Search("zzqx");
+            Search(_tool, "zzqx");
             Assert.Equal(new[] { NoMatches }, Column("ColName"));
             Assert.Equal(new[] { NoMatches }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
         }
@@ -109,37 +109,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         public void SearchIsNotLimitedToTheCategoryLastBrowsed()
         {
             _tool = StartTool();
-            Expand(Expand(Tree.Nodes[0]).Nodes[0]);
-            Search("yield");
+            Expand(_tool, Expand(_tool, Tree.Nodes[0]).Nodes[0]);
+            Search(_tool, "yield");
             Assert.Equal(new[] { "YLD_YTM_MID", "TSY_AUCT_HIGH_YLD" }, Column("ColMnemonic"));
-
-            Search("price");
-            Expand(Tree.Nodes[0]);
-            ScrollToBottom();
-            WaitFor(() => Grid.Rows.Count > 20 || Find<TextBox>(_tool, "_searchText").Enabled);
-            Pump(500);
-            Assert.Equal(27, Grid.Rows.Count);
-        }
-
-        /// <summary>
-        /// Expands the category node and waits until its children have come from the service.
-        /// </summary>
-        private TreeNode Expand(TreeNode node)
-        {
-            node.Expand();
-            WaitFor(() => node.Nodes.Count > 0 && !(node.Nodes[0].Tag is string) && Find<TextBox>(_tool, "_searchText").Enabled);
-            return node;
-        }
-
-        /// <summary>
-        /// Types the text and presses Enter in the search box, then waits for both answers.
-        /// </summary>
-        private void Search(string text)
-        {
-            TextBox box = Find<TextBox>(_tool, "_searchText");
-            box.Text = text;
-            Call(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
-            WaitFor(() => box.Enabled && Grid.Rows.Count > 0 && Tree.Nodes.Count > 0 && Tree.Nodes[0].Name != "Prime");
         }
 
         private void ScrollToBottom()

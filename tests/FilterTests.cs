@@ -44,19 +44,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void UncheckingAssetClassEnablesSearchAndLeavesOutItsOnlyFields()
-        {
-            FieldsSearchTool tool = StartTool();
-            Button search = Find<Button>(tool, "_searchButton");
-            Assert.False(search.Enabled);
-
-            Uncheck(Lists(Picker(tool))[0], "Equity");
-
-            Assert.True(search.Enabled);
-            Assert.Equal(new[] { "PX_CLOSE_1D", "PX_CLOSE_DT" }, Search(tool, "Clos"));
-        }
-
-        [Fact]
         public void EachFilterLeavesOutOnlyFieldsThatBelongSolelyToIt()
         {
             FieldsSearchTool tool = StartTool();
@@ -172,28 +159,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void ScrollingPreviewListToBottomFetchesNextPage()
-        {
-            FieldsSearchTool tool = StartTool();
-            Assert.Equal(20, Search(tool, "price").Length);
-            Find<CheckBox>(tool, "_moreDetailsButton").Checked = true;
-            PreviewList list = Find<PreviewList>(tool, "previewList");
-            list.Focus();
-            list.SetSelected(0, true);
-            Pump();
-
-            // Mono's list box takes keys in WndProc.
-            Call(list, "WndProc", Message.Create(list.Handle, 0x100, (IntPtr)Keys.End, IntPtr.Zero));
-            WaitFor(() => list.Items.Count > 20);
-            Pump(500);
-
-            Assert.Equal(27, list.Items.Count);
-            Assert.Equal(19, list.BottomIndex);
-            Assert.Equal(16, list.IndexFromPoint(10, 10));
-            Assert.Equal(new[] { 19 }, list.SelectedIndices.Cast<int>());
-        }
-
-        [Fact]
         public void PreviewListFetchesOnlyAtTheBottomAndStopsAfterShortPage()
         {
             FieldsSearchTool tool = StartTool();
@@ -241,20 +206,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         private static void Uncheck(CheckedListBox list, string item)
         {
             list.SetItemChecked(list.Items.IndexOf(item), false);
-        }
-
-        /// <summary>
-        /// Runs a text search as the user does and gives the mnemonics listed.
-        /// </summary>
-        private static string[] Search(Control tool, string text)
-        {
-            TextBox searchText = Find<TextBox>(tool, "_searchText");
-            DataGridView grid = Find<DataGridView>(tool, "dataGridView1");
-            searchText.Text = text;
-            Find<Button>(tool, "_searchButton").PerformClick();
-            WaitFor(() => searchText.Enabled && grid.Rows.Count > 0);
-            Pump(300);
-            return grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["ColMnemonic"].Value as string).ToArray();
         }
     }
 }

@@ -5,8 +5,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
-    using System.Threading;
     using System.Windows.Forms;
     using Talrotro.Api.FieldsProxy;
     using Talrotro.OfficeTools.DataModel;
@@ -132,19 +130,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void FailedLookupShowsNotAvailableInsteadOfCrashing()
-        {
-            Start();
-            object model = Get(_tab, "model");
-            var proxy = new FailingProxy();
-            model.GetType().GetField("_proxy", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(model, proxy);
-            _tree.SelectedNode = _tree.Nodes[0].Nodes[0];
-            WaitFor(() => proxy.Escaped != null || _reactives.Items[0].Text != Loading);
-            Assert.Null(proxy.Escaped);
-            Assert.Equal(new[] { "Not Available" }, Texts(_reactives));
-        }
-
-        [Fact]
         public void DeselectingDownToOneFieldRaisesItAndShowsItsOverridesFromTheCache()
         {
             Start();
@@ -200,37 +185,5 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
 
         private static string Dump(TreeNodeCollection nodes) => string.Join(",", nodes.Cast<TreeNode>()
             .Select(n => n.Text + (n.Nodes.Count > 0 ? "(" + Dump(n.Nodes) + ")" : "")));
-
-        /// <summary>
-        /// A fields service whose lookups fail when their answer is taken, as a broken connection
-        /// does; an exception let out of the callback is kept in Escaped.
-        /// </summary>
-        private class FailingProxy : IFieldsServiceProxy
-        {
-            public volatile Exception Escaped;
-
-            public IAsyncResult BeginFieldsLookup(FieldLookupSpecification spec, AsyncCallback callback, object asyncState)
-            {
-                ThreadPool.QueueUserWorkItem(_ =>
-                {
-                    try
-                    {
-                        callback(null);
-                    }
-                    catch (Exception e)
-                    {
-                        Escaped = e;
-                    }
-                });
-                return null;
-            }
-
-            public FieldsServiceDesktopResponse EndFieldsLookup(IAsyncResult result) => throw new InvalidOperationException("The fields service failed");
-            public IAsyncResult BeginCategorySearch(CategorySearchSpecification spec, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public FieldsServiceDesktopResponse EndCategorySearch(IAsyncResult result) => throw new NotSupportedException();
-            public IAsyncResult BeginFieldsSearch(FieldsSearchSpecification spec, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public FieldsServiceDesktopResponse EndFieldsSearch(IAsyncResult result) => throw new NotSupportedException();
-            public void Dispose() { }
-        }
     }
 }

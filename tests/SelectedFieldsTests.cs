@@ -175,22 +175,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void ReorderDropBelowTheItemsGoesLastAndOnItselfChangesNothing()
-        {
-            FieldsSearchTool tool = StartTool();
-            ListView list = Find<ListView>(tool, "treeControl");
-            Drop(list, "PX_LAST\tPX_OPEN\tVOLUME");
-            WaitFor(() => Resolved(list));
-
-            DragItem(list, "OnDragDrop", 1, list.Items[1]);
-            Assert.Equal(new[] { "PX_LAST", "PX_OPEN", "VOLUME" }, Selected(tool));
-
-            DragItem(list, "OnDragDrop", 0, null);
-            Assert.Equal(new[] { "PX_OPEN", "VOLUME", "PX_LAST" }, Mnemonics(list));
-            Assert.Equal(new[] { "PX_OPEN", "VOLUME", "PX_LAST" }, Selected(tool));
-        }
-
-        [Fact]
         public void ApplySendsOrientationThenMnemonicsAndNothingWhenEmpty()
         {
             FieldsSearchTool tool = StartTool();

@@ -104,6 +104,36 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         /// <summary>
+        /// Expands the category node and waits until its children have come from the service.
+        /// </summary>
+        protected static TreeNode Expand(Control view, TreeNode node)
+        {
+            node.Expand();
+            WaitFor(() => node.Nodes.Count > 0 && !(node.Nodes[0].Tag is string) && Find<TextBox>(view, "_searchText").Enabled);
+            return node;
+        }
+
+        /// <summary>
+        /// Types the text and presses Enter in the search box, waits for both answers and gives
+        /// the mnemonics listed.
+        /// </summary>
+        protected static string[] Search(Control view, string text)
+        {
+            TextBox box = Find<TextBox>(view, "_searchText");
+            box.Text = text;
+            Call(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
+            WaitForSearch(view);
+            return Find<DataGridView>(view, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells["ColMnemonic"].Value)).ToArray();
+        }
+
+        protected static void WaitForSearch(Control view)
+        {
+            TreeView tree = Find<TreeView>(view, "_categorizedFieldsTree");
+            WaitFor(() => Find<TextBox>(view, "_searchText").Enabled && Find<DataGridView>(view, "dataGridView1").Rows.Count > 0
+                && tree.Nodes.Count > 0 && tree.Nodes[0].Name != "Prime");
+        }
+
+        /// <summary>
         /// Runs the message loop until the condition holds; fails after ten seconds.
         /// </summary>
         protected static void WaitFor(Func<bool> condition)

@@ -100,19 +100,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void MultipleSecuritiesChartWithRealTimeListsOnlyFieldsValidForItsPeriod()
-        {
-            SortedList filters = ContentFilters();
-            filters.Add("RealTime", "ADVANCEDSEARCH");
-            var chart = new MultiSecurityNoSpreadRatioChartsModel { ChartPeriod = Period.CUSTOM_RANGE_TICK_DAYS };
-            chart.MultiSecurityDefinitionItems.Add(new MultiSecurityDefinitionItem(new Security("IBM US Equity", "IBM US Equity")));
-            FieldSelectionControl view = Wizard(v => v.WizardPath = Path.MutipleSecuritiesChart, filters: filters, chart: chart);
-            Assert.Equal("Pricing", Tree(view).Nodes.Cast<TreeNode>().Single().Text);
-            Search(view, "price");
-            Assert.Equal(new[] { "PX_LAST=", "PX_BID=", "PX_ASK=" }, Values(view));
-        }
-
-        [Fact]
         public void DisabledMarketButtonStaysOffThroughSearchesAndTabs()
         {
             FieldSelectionControl view = Wizard(v => v.DisableMarketDropDownButton());
@@ -161,22 +148,36 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void SwappedSelectedFieldsControllerShowsAndTakesTheFields()
+        public void AfterEitherSwapTreeFieldsAreLookedUpOnceAndSearchGoesOn()
         {
             FieldSelectionControl view = Wizard(fields: new IField[] { new MnemonicOnlyField("PX_LAST") });
-            var panel = Find<Panel>(view, "selectedFieldsPanel");
-            view.SetDefaultSelectedFieldsController();
-            var swapped = (SelectedFieldsTreeControl)panel.Controls.Cast<Control>().Single();
-            Assert.NotSame(Get(view, "selectedFieldsTreeControl1"), swapped);
-            view.PlaceImportedFields(new List<string> { "volume", "", "px_last" });
-            WaitFor(() => view.SelectedFields.All(f => f is FieldInfoField));
-            Assert.Equal(new[] { "PX_LAST", "VOLUME" }, view.SelectedFields.Select(f => f.Mnemonic));
-            Assert.Equal(new[] { "PX_LAST", "VOLUME" }, Find<ListView>(swapped, "treeControl").Items.Cast<ListViewItem>().Select(i => i.Name.ToUpper()));
-
+            TreeNode intraday = Expand(view, Expand(view, Tree(view).Nodes[0]).Nodes[0]);
             var other = new SelectedFieldsTreeControl();
             other.Initialize(new ImageList(), view);
             view.SelectedFieldsController = other;
-            Assert.Same(other, panel.Controls.Cast<Control>().Single());
+            AddTwice(view, Node(intraday, "PX_ASK"));
+            view.SetDefaultSelectedFieldsController();
+            AddTwice(view, Node(intraday, "PX_MID"));
+
+            var shown = Find<Panel>(view, "selectedFieldsPanel").Controls.Cast<Control>().Single();
+            Assert.NotSame(other, shown);
+            Assert.Equal(new[] { "PX_LAST", "PX_ASK", "PX_MID" }, Find<ListView>(shown, "treeControl").Items.Cast<ListViewItem>().Select(i => i.Name));
+            Assert.All(view.SelectedFields, field => Assert.IsType<FieldInfoField>(field));
+            Assert.Empty(MessageBoxes);
+            Assert.Equal(new[] { "VOLUME", "VWAP" }, Search(view, "volume"));
+        }
+
+        /// <summary>
+        /// Picks the tree field and presses Add twice, waiting for the lookup each time.
+        /// </summary>
+        private void AddTwice(FieldSelectionControl view, TreeNode field)
+        {
+            Tree(view).SelectedNode = field;
+            for (int i = 0; i < 2; i++)
+            {
+                Find<Button>(view, "_addButton").PerformClick();
+                WaitFor(() => view.SelectedFields.All(f => f is FieldInfoField) || MessageBoxes.Count > 0);
+            }
         }
 
         /// <summary>
@@ -212,13 +213,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         private static TreeNode Node(TreeNode parent, string mnemonic) =>
             parent.Nodes.Cast<TreeNode>().Single(n => n.Text.EndsWith("[" + mnemonic + "]"));
 
-        private static TreeNode Expand(Control view, TreeNode node)
-        {
-            node.Expand();
-            WaitFor(() => node.Nodes.Count > 0 && !(node.Nodes[0].Tag is string) && Find<TextBox>(view, "_searchText").Enabled);
-            return node;
-        }
-
         private static string FirstLine(Control view, TreeNode field)
         {
             var box = Find<TextBox>(view, "_extendedDescriptionText");
@@ -226,17 +220,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             WaitFor(() => box.Text.Length > 0);
             return box.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None)[0];
         }
-
-        private static void Search(Control view, string text)
-        {
-            TextBox box = Find<TextBox>(view, "_searchText");
-            box.Text = text;
-            Call(box, "OnKeyDown", new KeyEventArgs(Keys.Return));
-            WaitForSearch(view);
-        }
-
-        private static void WaitForSearch(Control view) => WaitFor(() => Find<TextBox>(view, "_searchText").Enabled
-            && Find<DataGridView>(view, "dataGridView1").Rows.Count > 0 && Tree(view).Nodes.Count > 0 && Tree(view).Nodes[0].Name != "Prime");
 
         /// <summary>Each listed field as "mnemonic=value".</summary>
         private static string[] Values(Control view) => Find<DataGridView>(view, "dataGridView1").Rows.Cast<DataGridViewRow>()

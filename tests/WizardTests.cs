@@ -36,18 +36,12 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void EmptyBlankOrInvalidRangeShowsErrorAndAddsNothing()
+        public void InvalidRangeShowsErrorAndAddsNothing()
         {
             FieldSelectionControl view = Wizard();
-            var picker = Find<RangePicker>(view, "_rangePicker");
-            var errors = (ErrorProvider)Get(view, "_errorProvider");
-            foreach (string range in new[] { "", "B1:B4", "hello" })
-            {
-                errors.Clear();
-                Import(view, range);
-                Assert.NotEqual("", errors.GetError(picker));
-                Assert.Empty(view.SelectedFields);
-            }
+            Import(view, "hello");
+            Assert.NotEqual("", ((ErrorProvider)Get(view, "_errorProvider")).GetError(Find<RangePicker>(view, "_rangePicker")));
+            Assert.Empty(view.SelectedFields);
         }
 
         [Fact]

@@ -118,21 +118,12 @@ namespace Talrotro.OfficeTools.DataModel
             };
             _proxy.BeginFieldsLookup(spec, result =>
             {
-                FieldsServiceDesktopResponse response;
-                try
-                {
-                    response = _proxy.EndFieldsLookup(result);
-                }
-                catch (Exception)
-                {
-                    // A failed lookup leaves its fields unknown, as when the service is down.
-                    response = null;
-                }
+                FieldsServiceDesktopResponse response = _proxy.EndFieldsLookup(result);
                 lock (_lock)
                 {
                     foreach (string mnemonic in missing)
                         _lookedUp[mnemonic] = null;
-                    foreach (ResponseItem item in response?.ResponseItems ?? new ResponseItem[0])
+                    foreach (ResponseItem item in response.ResponseItems ?? new ResponseItem[0])
                     {
                         var lookup = item.Item as FieldLookupResponse;
                         if (lookup != null)
@@ -159,7 +150,7 @@ namespace Talrotro.OfficeTools.DataModel
         private string _answerId;
         private IField[] _answer;
 
-        /// <param name="model">The scenario model whose override requests this answers.</param>
+        /// <param name="model">Not kept: each override request names the update model that answers it.</param>
         public OverrideListUpdateModel(ScenarioSelectionModel model)
         {
         }

@@ -4,6 +4,7 @@ namespace WizardControls
     using System.Collections;
     using System.Drawing;
     using System.Windows.Forms;
+    using Talrotro.OfficeTools.FieldsSearchTool.Properties;
 
     public delegate void MarketSectorsUpdatedEvent(object sender, EventArgs a);
 
@@ -31,9 +32,9 @@ namespace WizardControls
             layout.RowStyles.Add(new RowStyle(SizeType.Percent, 60));
             layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             layout.RowStyles.Add(new RowStyle(SizeType.Percent, 40));
-            layout.Controls.Add(new Label { Text = "Asset Class", AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
+            layout.Controls.Add(new Label { Text = Resources.AssetClass, AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
             layout.Controls.Add(_yellowKeysList);
-            layout.Controls.Add(new Label { Text = "Field Type", AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
+            layout.Controls.Add(new Label { Text = Resources.FieldType, AutoSize = true, Font = new Font(Font, FontStyle.Bold) });
             layout.Controls.Add(_fieldTypesList);
             foreach (CheckedListBox list in new[] { _yellowKeysList, _fieldTypesList })
             {

@@ -14,8 +14,6 @@ namespace WizardControls
 
         private readonly TextBox _rangeText = new TextBox { Dock = DockStyle.Fill };
         private IRangePickerSelector _selector;
-        private IRangePicker _host;
-        private Control _parent;
         private ErrorProvider _errorProvider;
 
         public RangePicker()
@@ -43,14 +41,12 @@ namespace WizardControls
         public bool EditingControlValueChanged { get; set; }
 
         /// <summary>
-        /// Keeps the selector that reads ranges, the view that hosts the picker, the view's panel
-        /// and its error provider.
+        /// Keeps the selector that reads ranges and the view's error provider; the view that hosts
+        /// the picker and its panel are not needed here.
         /// </summary>
         public void Init(IRangePickerSelector selector, IRangePicker host, Control parent, ErrorProvider errorProvider)
         {
             _selector = selector;
-            _host = host;
-            _parent = parent;
             _errorProvider = errorProvider;
         }
 
