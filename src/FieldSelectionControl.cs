@@ -548,8 +548,12 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
         }
 
         private void talrotroFieldsControl_UpdateFieldInfo(params IField[] field) {
-            // Updated details go to the tree control and then refresh the wizard's button text.
-            selectedFieldsTreeControl1.UpdateFieldInfo(field);
+            // Updated details go to the shown tree control, or straight to the model when the wizard
+            // shows its own controller, and then refresh the wizard's button text.
+            if (selectedFieldsController == selectedFieldsTreeControl1)
+                selectedFieldsTreeControl1.UpdateFieldInfo(field);
+            else
+                Array.ForEach(field, selectedFieldList.Update);
             UpdateState();
         }
     }

@@ -158,13 +158,34 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             AddTwice(view, Node(intraday, "PX_ASK"));
             view.SetDefaultSelectedFieldsController();
             AddTwice(view, Node(intraday, "PX_MID"));
-
             var shown = Find<Panel>(view, "selectedFieldsPanel").Controls.Cast<Control>().Single();
+            var own = new OwnController();
+            view.SelectedFieldsController = own;
+            AddTwice(view, Node(intraday, "PX_BID"));
+
             Assert.NotSame(other, shown);
             Assert.Equal(new[] { "PX_LAST", "PX_ASK", "PX_MID" }, Find<ListView>(shown, "treeControl").Items.Cast<ListViewItem>().Select(i => i.Name));
+            Assert.Equal(new[] { "PX_BID" }, own.Items.Cast<IField>().Select(f => f.Mnemonic));
             Assert.All(view.SelectedFields, field => Assert.IsType<FieldInfoField>(field));
+            Assert.Equal("Bid Price", view.SelectedFields.Last().Description);
             Assert.Empty(MessageBoxes);
             Assert.Equal(new[] { "VOLUME", "VWAP" }, Search(view, "volume"));
+        }
+
+        /// <summary>
+        /// A wizard's own selected-fields list, not a SelectedFieldsTreeControl.
+        /// </summary>
+        private sealed class OwnController : ListBox, ISelectedFieldsController
+        {
+            private ISelectedFieldsModel _model;
+            public Label Label { get; } = new Label();
+            public Control Control => this;
+            public ISelectedFieldsModel Model { set => _model = value; }
+            public Control DropTarget => this;
+            public IChartsModel ChartsModel { get; set; }
+            public void Add(IField field) { _model.Add(field); Items.Add(field); }
+            public void RemoveSelected() { }
+            public void RemoveAll() { }
         }
 
         /// <summary>
