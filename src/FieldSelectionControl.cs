@@ -170,7 +170,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
             // This is stored last, so the removal branch above always works on the previous
             // controller.
             selectedFieldsController = controller;
-            // The duplicate check, the lookup answers and the favourites read the shown tree control.
+            // A swapped-in tree control becomes the one the duplicate check, lookups and favourites read.
             selectedFieldsTreeControl1 = controller as SelectedFieldsTreeControl ?? selectedFieldsTreeControl1;
         }
 
