@@ -138,9 +138,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
     {
       // The value is capped at MAX_NUMBER_OF_FIELD_TYPES_SHOWN. The column gets 20 pixels per
       // icon, so a request for 5 gives 2 icons and a 40-pixel column. A zero or negative value
-      // hides every icon.
+      // hides every icon and leaves the column at its minimum width.
       _numberOfFieldTypesShown = Math.Min(value, MAX_NUMBER_OF_FIELD_TYPES_SHOWN);
-      ColFieldType.Width = 20 * _numberOfFieldTypesShown;
+      ColFieldType.Width = Math.Max(ColFieldType.MinimumWidth, 20 * _numberOfFieldTypesShown);
     }
 
     #region Search Dialog UI specific settings

@@ -225,6 +225,14 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
             }
         }
 
+        // The fields the shown controller lists: the tree control's own list, which in chart mode
+        // is the current security's, or else the selection model.
+        private IField[] ShownFields {
+            get {
+                return selectedFieldsController == selectedFieldsTreeControl1 ? selectedFieldsTreeControl1.Fields : selectedFieldList.Fields;
+            }
+        }
+
         /// <summary>
         /// handler to previously registered when view was activated
         /// will be invoked upon WizardPane.Focus().
@@ -369,7 +377,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
 
             //check if it exists already, same IField would base on mnemonic for
             //MnemonicOnlyFiled, FieldInfoField and FieldIdentityField to check equality
-            if (Array.Exists<IField>(selectedFieldsTreeControl1.Fields, newField.Equals) == true) {
+            if (Array.Exists<IField>(ShownFields, newField.Equals) == true) {
                 return;
             }
             // The favorites button is enabled here only when a new field is actually added; a
@@ -520,9 +528,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
         /// </summary>
         private void buttonAddToFavorites_Click(object sender, EventArgs e) {
             talrotroFieldsControl.SelectFavoritesTab();
-            FavoriteFieldsDialog ffDialog = new FavoriteFieldsDialog(_favoriteFieldsModel, selectedFieldsTreeControl1.Fields.Length);
+            FavoriteFieldsDialog ffDialog = new FavoriteFieldsDialog(_favoriteFieldsModel, ShownFields.Length);
             if (ffDialog.ShowDialog() == DialogResult.OK) {
-                IField[] selectedFields = selectedFieldsTreeControl1.Fields;
+                IField[] selectedFields = ShownFields;
                 //create a list of selected fields to save as favorite
                 List<FieldInfo> fieldInfoList = new List<FieldInfo>();
                 foreach (IField field in selectedFields) {
@@ -535,8 +543,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
                 if (!_favoriteFieldsModel.AddCategory(ffDialog.SelectedFavorite, fieldInfoList))
                     _favoriteFieldsModel.AddFields(ffDialog.SelectedFavorite, fieldInfoList, true);
             }
-            // The dialog is closed after either result, whether OK or cancelled.
+            // The dialog is closed and disposed after either result, whether OK or cancelled.
             ffDialog.Close();
+            ffDialog.Dispose();
         }
 
         private void DoFieldLookUp(List<string> mnemonics) {

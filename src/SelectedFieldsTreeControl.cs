@@ -221,9 +221,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
             this.model.Remove(itemsSelect);
 
-            // Chart definition items are trimmed only in single field selection mode. Otherwise
-            // only the list and the current model change.
-            if (this.SingleFieldSelectionMode)
+            // In multi-security chart mode the chart definition items are trimmed too.
+            if (this._multiSecurityChartMode)
             {
                 this.RemoveSingleSelectedSecurity(itemsSelect);
             }
@@ -402,8 +401,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 this.comboBoxSecurityItems.Items.Add(((IMultiSecurityDefinitionItemsModel)this._chartsModel).MultiSecurityDefinitionItems[0].Security2.Name);
             }
 
-            // Setting SelectedIndex to 0 requires at least one combo entry to have been added
-            // above.
             this.SelectComboBoxFirstItem();
         }
 
@@ -412,8 +409,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         /// </summary>
         private void SelectComboBoxFirstItem()
         {
-            // select first item
-            this.comboBoxSecurityItems.SelectedIndex = 0;
+            // select first item, or none when the charts model has no security
+            this.comboBoxSecurityItems.SelectedIndex = this.comboBoxSecurityItems.Items.Count > 0 ? 0 : -1;
             this._currentItem = this.comboBoxSecurityItems.SelectedIndex;
             // Hashtable returns null for a missing key, so a security with no stored list starts
             // with an empty FieldList.

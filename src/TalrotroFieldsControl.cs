@@ -200,6 +200,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                                 break;
                             i++;
                         }
+                        if (i == tempCategoryNodes.Length)
+                            i = 0;
                     }
                     foreach (FieldInfo field in favEventArgs.UpdatedFields)
                         tempCategoryNodes[i].Nodes.Add(CreateFieldTreeNode(field));
@@ -298,8 +300,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                     var fieldListsByUserRequest = new FieldListsByUserRequest();
                     request.Item = fieldListsByUserRequest;
                     // Runs synchronously on the UI thread with a 15-second wait. On timeout the
-                    // error is shown but EndRequest is still called, and it may block until the
-                    // request finishes.
+                    // error is shown and the load ends, as after any other failure, without
+                    // waiting on EndRequest.
                     IAsyncResult ar = _favoriteFieldsProxy.BeginRequest(request, a => { return;}, asyncState);
                     if (!ar.AsyncWaitHandle.WaitOne(15000, true))
                     {
@@ -307,6 +309,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                             "FavoriteFieldService's: fieldListByUserRequest");
                         MessageBox.Show(this, errorMessage, Resources.FavoriteErrMsgTitle,
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        _favoritesInitialized = true;
+                        return;
                     }
 
                     var response = _favoriteFieldsProxy.EndRequest(ar).Item as FieldListsByUserResponse;
@@ -332,7 +336,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                         }
                         // Identifiers are collected first so every category exists in the model
                         // before any of its fields are added; each list is then fetched with its
-                        // own blocking request.
+                        // own blocking request, and a list that times out stays empty.
                         foreach (string fieldListId in fieldListIdentifiers)
                         {
                             var fieldRequestState = new Object();
@@ -349,6 +353,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                             {
                                 string errorMessage = string.Format(Resources.FormatFavoriteErrMsgTimeout, "FavoriteFieldService's: fieldListRequest");
                                 MessageBox.Show(this, errorMessage, Resources.FavoriteErrMsgTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                continue;
                             }
 
                             var fieldResponse = _favoriteFieldsProxy.EndRequest(fieldRequestAr).Item as FieldListResponse;
@@ -1056,6 +1061,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                     {
 						LOGGER.Warn("FieldSearchCallback Warining Error:{0}", response.Status.Description);
                         SetNotFoundDisplay(false);
+                        SetLoadingFields(false);
+                        _dataPullInitiated = false;
                         return;
                     }
                 }
@@ -1100,8 +1107,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             }
             
             // Loading is cleared and the pull flag reset even after a caught exception, so
-            // NeedMoreData can start another page. The early returns on Fatal, Warning or a null
-            // response skip this.
+            // NeedMoreData can start another page. A Warning does the same before it returns; the
+            // early returns on Fatal or a null response skip this.
             SetLoadingFields(false);
             _dataPullInitiated = false;
         }
@@ -1494,7 +1501,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             if (tabControlSearchResult.SelectedIndex == 3)
                 _marketDropDownButton.Enabled = false;
             else
-                _marketDropDownButton.Enabled = !(isBestCall || _disableMarketDropDownButton);
+                // A load leaves the reset button off, and the market button stays off with it.
+                _marketDropDownButton.Enabled = _resetButton.Enabled && !(isBestCall || _disableMarketDropDownButton);
         }
 
         private void fieldSearchResultList1_SelectedResult(IField field)

@@ -61,6 +61,10 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             Assert.Equal(new[] { "Volume", "Volume Weighted Average Price" }, Column("ColName"));
             Assert.Equal(new[] { "Realtime", "Historical" }, (List<string>)Grid.Rows[0].Cells["ColFieldType"].Value);
             Assert.Equal(new[] { "Pricing" }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+            // No field type icons.
+            ((FieldSelectionControl)Get(_tool, "_fieldsSearchView")).NumberOfFieldTypesShown = 0;
+            Assert.Equal(new[] { "VOLUME", "VWAP" }, Search(_tool, "volume"));
         }
 
         [Fact]
@@ -85,6 +89,15 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             Search(_tool, "zzqx");
             Assert.Equal(new[] { NoMatches }, Column("ColName"));
             Assert.Equal(new[] { NoMatches }, Tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+            // A next page that the service answers with a warning leaves searching on.
+            int offset = 0;
+            RecordSearches(_tool, spec => offset = (spec as FieldsSearchSpecification)?.BaseSearchSpec.Window.Offset ?? offset,
+                answer => offset == 0 ? answer : new FieldsServiceDesktopResponse { Status = new ResponseStatus { IsError = true, Severity = ErrorSeverity.Warning } });
+            Search(_tool, "price");
+            ScrollToBottom();
+            WaitFor(() => Column("ColName").SequenceEqual(new[] { NoMatches }));
+            Assert.True(Find<TextBox>(_tool, "_searchText").Enabled);
         }
 
         [Fact]

@@ -4,7 +4,10 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
+    using System.Threading.Tasks;
     using System.Windows.Forms;
+    using Talrotro.Api.FavoriteFieldsProxyService;
     using Xunit;
 
     public class FavoritesTests : UiTest
@@ -143,6 +146,22 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             Find<Button>(tool, "buttonRemove").PerformClick();
             WaitFor(() => MessageBoxes.Count == 2);
             Assert.Equal(ErrorTitle + ": There is no favourites list with the identifier 'L1'.", MessageBoxes[1]);
+
+            // A service that does not answer: the tab gives up after the wait.
+            tool = StartTool();
+            typeof(TalrotroFieldsControl).GetField("_favoriteFieldsProxy", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(Find<TalrotroFieldsControl>(tool, "talrotroFieldsControl"), new SilentProxy());
+            Assert.Empty(Favorites(tool).Nodes);
+            Pump();
+            Assert.Equal(3, MessageBoxes.Count);
+            Assert.StartsWith(ErrorTitle + ": Failed to retrieve favorite fields. You waited too long", MessageBoxes[2]);
+        }
+
+        private sealed class SilentProxy : IFavoriteFieldsServiceProxy
+        {
+            public IAsyncResult BeginRequest(Request request, AsyncCallback callback, object asyncState) => new Task(() => { });
+            public Response EndRequest(IAsyncResult result) => throw new InvalidOperationException("still waiting for the answer");
+            public void Dispose() { }
         }
 
         private void WriteStore(string xml)

@@ -201,24 +201,26 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         /// <summary>
         /// Replaces the fields service proxy of the view's TalrotroFieldsControl with one that hands
         /// each category or field search spec to record before sending it on: the spec is built and
-        /// sent inside the control.
+        /// sent inside the control; answer, when given, makes each field search answer over.
         /// </summary>
-        protected static void RecordSearches(Control view, Action<object> record)
+        protected static void RecordSearches(Control view, Action<object> record, Func<FieldsServiceDesktopResponse, FieldsServiceDesktopResponse> answer = null)
         {
             var control = view as TalrotroFieldsControl ?? Find<TalrotroFieldsControl>(view, "talrotroFieldsControl");
             FieldInfo proxy = typeof(TalrotroFieldsControl).GetField("_desktopProxy", BindingFlags.Instance | BindingFlags.NonPublic);
-            proxy.SetValue(control, new RecordingProxy((IFieldsServiceProxy)proxy.GetValue(control), record));
+            proxy.SetValue(control, new RecordingProxy((IFieldsServiceProxy)proxy.GetValue(control), record, answer ?? (r => r)));
         }
 
         private class RecordingProxy : IFieldsServiceProxy
         {
             private readonly IFieldsServiceProxy _inner;
             private readonly Action<object> _record;
+            private readonly Func<FieldsServiceDesktopResponse, FieldsServiceDesktopResponse> _answer;
 
-            public RecordingProxy(IFieldsServiceProxy inner, Action<object> record)
+            public RecordingProxy(IFieldsServiceProxy inner, Action<object> record, Func<FieldsServiceDesktopResponse, FieldsServiceDesktopResponse> answer)
             {
                 _inner = inner;
                 _record = record;
+                _answer = answer;
             }
 
             public IAsyncResult BeginCategorySearch(CategorySearchSpecification spec, AsyncCallback callback, object state)
@@ -235,7 +237,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
 
             public IAsyncResult BeginFieldsLookup(FieldLookupSpecification spec, AsyncCallback callback, object state) => _inner.BeginFieldsLookup(spec, callback, state);
             public FieldsServiceDesktopResponse EndCategorySearch(IAsyncResult result) => _inner.EndCategorySearch(result);
-            public FieldsServiceDesktopResponse EndFieldsSearch(IAsyncResult result) => _inner.EndFieldsSearch(result);
+            public FieldsServiceDesktopResponse EndFieldsSearch(IAsyncResult result) => _answer(_inner.EndFieldsSearch(result));
             public FieldsServiceDesktopResponse EndFieldsLookup(IAsyncResult result) => _inner.EndFieldsLookup(result);
             public void Dispose() => _inner.Dispose();
         }

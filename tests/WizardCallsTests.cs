@@ -100,7 +100,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void DisabledMarketButtonStaysOffThroughSearchesAndTabs()
+        public void MarketButtonStaysOffWhileDisabledOrLoadingWhateverTheTab()
         {
             FieldSelectionControl view = Wizard(v => v.DisableMarketDropDownButton());
             var market = Find<Button>(view, "_marketDropDownButton");
@@ -109,6 +109,14 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             Find<TabControl>(view, "tabControlSearchResult").SelectedIndex = 0;
             Assert.False(market.Enabled);
             Assert.True(Find<Label>(view, "_marketsLabel").Enabled);
+
+            view = Wizard();
+            market = Find<Button>(view, "_marketDropDownButton");
+            Find<TextBox>(view, "_searchText").Text = "volume";
+            Call(Find<TextBox>(view, "_searchText"), "OnKeyDown", new KeyEventArgs(Keys.Return));
+            Find<TabControl>(view, "tabControlSearchResult").SelectedIndex = 0;
+            Assert.False(market.Enabled);
+            WaitFor(() => market.Enabled);
         }
 
         [Fact]
@@ -170,6 +178,15 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
             Assert.Equal("Bid Price", view.SelectedFields.Last().Description);
             Assert.Empty(MessageBoxes);
             Assert.Equal(new[] { "VOLUME", "VWAP" }, Search(view, "volume"));
+
+            // The wizard's own controller set before the model.
+            own = new OwnController();
+            view = Wizard(v => v.SelectedFieldsController = own, new IField[] { new MnemonicOnlyField("PX_LAST") });
+            intraday = Expand(view, Expand(view, Tree(view).Nodes[0]).Nodes[0]);
+            AddTwice(view, Node(intraday, "PX_LAST"));
+            AddTwice(view, Node(intraday, "PX_BID"));
+            Assert.Equal(new[] { "PX_BID" }, own.Items.Cast<IField>().Select(f => f.Mnemonic));
+            Assert.Equal(new[] { "PX_LAST", "PX_BID" }, view.SelectedFields.Select(f => f.Mnemonic));
         }
 
         /// <summary>

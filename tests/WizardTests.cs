@@ -96,26 +96,26 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         }
 
         [Fact]
-        public void RemoveTrimsChartItemsOnlyInSingleFieldSelectionMode()
+        public void RemoveTrimsTheChartItemsOfTheShownSecurityOrOfAll()
         {
             var chart = Chart(new MultipleSecurityChartsModel(), Item(Ibm), Item(Vod));
             FieldSelectionControl view = Wizard(chart);
-            view.SingleFieldSelectionMode = true;
             Add(view, "PX_LAST", "PX_OPEN", "VOLUME");
             Remove(view, "VOLUME");
             Assert.Equal("IBM:PX_LAST,PX_OPEN VOD:PX_LAST,PX_OPEN", Items(chart));
             Find<CheckBox>(view, "checkBoxAssignToAll").Checked = false;
             Remove(view, "PX_OPEN");
             Assert.Equal("IBM:PX_LAST VOD:PX_LAST,PX_OPEN", Items(chart));
-            view.SingleFieldSelectionMode = false;
+            view.SingleFieldSelectionMode = true;
             Remove(view, "PX_LAST");
             Assert.Equal("", Shown(view));
-            Assert.Equal("IBM:PX_LAST VOD:PX_LAST,PX_OPEN", Items(chart));
+            Assert.Equal("IBM: VOD:PX_LAST,PX_OPEN", Items(chart));
         }
 
         [Fact]
         public void NoSpreadChartLoadsEachSecurityFieldsAndLinksImportRange()
         {
+            Assert.Empty(Securities(Wizard(new MultiSecurityNoSpreadRatioChartsModel())));
             var chart = Chart(new MultiSecurityNoSpreadRatioChartsModel(), Item(Ibm, "PX_LAST", "VOLUME"), Item(Vod, "PX_LAST", "VOLUME"));
             FieldSelectionControl view = Wizard(chart, chart.MultiSecurityDefinitionItems[0].Fields.ToArray());
             Assert.Equal(new[] { "IBM", "VOD" }, Securities(view));
