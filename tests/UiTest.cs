@@ -201,7 +201,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool.Tests
         /// <summary>
         /// Replaces the fields service proxy of the view's TalrotroFieldsControl with one that hands
         /// each category or field search spec to record before sending it on: the spec is built and
-        /// sent inside the control; answer, when given, makes each field search answer over.
+        /// sent inside the control. answer, when given, rewrites each field search answer.
         /// </summary>
         protected static void RecordSearches(Control view, Action<object> record, Func<FieldsServiceDesktopResponse, FieldsServiceDesktopResponse> answer = null)
         {
