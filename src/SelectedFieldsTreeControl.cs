@@ -24,7 +24,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
         private ImageList typesImageList;
 
-        private FieldSelectionControl tempView;
+        private FieldSelectionControl fieldSelectionControl;
 
         private DragDropManager _dragDropManager;
 
@@ -59,15 +59,15 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         /// Initializes the specified types image list.
         /// </summary>
         /// <param name="typesImageList">The types image list.</param>
-        /// <param name="tempView">The temp view.</param>
-        public void Initialize(ImageList typesImageList, FieldSelectionControl tempView)
+        /// <param name="fieldSelectionControl">The field selection control that shows this list.</param>
+        public void Initialize(ImageList typesImageList, FieldSelectionControl fieldSelectionControl)
         {
             this.typesImageList = typesImageList;
-            this.tempView = tempView;
+            this.fieldSelectionControl = fieldSelectionControl;
             this.treeControl.SmallImageList = this.typesImageList;
 
             var tracker = new PrivateReorderTracker(
-                new ListViewDropTarget(this.treeControl), () => this.model, this.tempView);
+                new ListViewDropTarget(this.treeControl), () => this.model, this.fieldSelectionControl);
 
             this._dragDropManager = new DragDropManager(tracker);
 
@@ -120,8 +120,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         public ISelectedFieldsModel Model
         {
             // Rebuilds the visible list from the new model's fields before storing it. AddItem
-            // reads tempView and the drag-drop manager, so Initialize must have run before any
-            // model is assigned.
+            // reads fieldSelectionControl and the drag-drop manager, so Initialize must have run
+            // before any model is assigned.
             set
             {
                 this.ClearItems();
@@ -288,15 +288,15 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             {
                 // Matches by IField.Equals. A field that is not in the model is skipped without
                 // error.
-                var temp = Array.Find(this.model.Fields, field.Equals);
+                var oldField = Array.Find(this.model.Fields, field.Equals);
 
-                if (temp != null)
+                if (oldField != null)
                 {
                     this.model.Update(field);
 
                     // The list item is looked up by the old field's Mnemonic, because AddItem used
                     // the mnemonic as the item Name.
-                    var item = this.treeControl.Items[temp.Mnemonic];
+                    var item = this.treeControl.Items[oldField.Mnemonic];
 
                     this.AddIcon(item, field);
 
@@ -431,18 +431,18 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         /// <param name="field">The field.</param>
         private void AddItem(IField field)
         {
-            ListViewItem t = new ListViewItem();
-            t.Tag = field;
-            t.Text = field.Description;
-            t.Name = field.Mnemonic;
+            ListViewItem item = new ListViewItem();
+            item.Tag = field;
+            item.Text = field.Description;
+            item.Name = field.Mnemonic;
 
-            this.AddIcon(t, field);
+            this.AddIcon(item, field);
 
-            this.treeControl.Items.Add(t);
+            this.treeControl.Items.Add(item);
 
             // Tracks the widest item label so the drag-drop manager can size its feedback. The
             // value only grows and is not reduced when items are removed.
-            var newWidth = t.GetBounds(ItemBoundsPortion.ItemOnly).Width;
+            var newWidth = item.GetBounds(ItemBoundsPortion.ItemOnly).Width;
             if (this._dragDropManager.LongestNodeLength < newWidth)
             {
                 this._dragDropManager.LongestNodeLength = newWidth;
@@ -461,12 +461,12 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             // real-time historical field gets "Realtime". With a limit of 2 it gets
             // "Realtime_Historical".
             int iconsUsed = 0;
-            int numberOfFieldTyesShown = this.tempView.NumberOfFieldTypesShown;
-            bool searchToolMode = this.tempView.FieldsSearchToolMode;
+            int numberOfFieldTypesShown = this.fieldSelectionControl.NumberOfFieldTypesShown;
+            bool searchToolMode = this.fieldSelectionControl.FieldsSearchToolMode;
 
             // With zero types shown, the image list is detached so no icon column space is
             // reserved. It is reattached on the next call with a nonzero count.
-            if (numberOfFieldTyesShown == 0)
+            if (numberOfFieldTypesShown == 0)
             {
                 if (this.treeControl.SmallImageList != null)
                 {
@@ -490,13 +490,13 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                     return;
                 }
 
-                if (field.IsRealTime && (iconsUsed < numberOfFieldTyesShown))
+                if (field.IsRealTime && (iconsUsed < numberOfFieldTypesShown))
                 {
                     item.ImageKey = RT_BACKGROUND;
                     iconsUsed++;
                 }
 
-                if (field.IsBulkData && (iconsUsed < numberOfFieldTyesShown))
+                if (field.IsBulkData && (iconsUsed < numberOfFieldTypesShown))
                 {
                     item.ImageKey = BDATASET_BACKGROUND;
                     iconsUsed++;
@@ -504,7 +504,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
                 // The historical icon is used only in search tool mode. If an earlier flag already
                 // set an icon, the combined key replaces it.
-                if (field.IsHistorical && (iconsUsed < numberOfFieldTyesShown) && searchToolMode)
+                if (field.IsHistorical && (iconsUsed < numberOfFieldTypesShown) && searchToolMode)
                 {
                     if (iconsUsed > 0)
                     {
@@ -519,7 +519,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 }
                 // A field with none of the shown flags gets "Blank", which keeps labels aligned
                 // with items that have icons.
-                if ((iconsUsed == 0) && (iconsUsed < numberOfFieldTyesShown))
+                if ((iconsUsed == 0) && (iconsUsed < numberOfFieldTypesShown))
                 {
                     item.ImageKey = "Blank";
                 }
@@ -782,24 +782,24 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         }
 
         /// <summary>
-        /// This tracker refreshes tempView after each drag reorder so that view reflects the new
-        /// field order.
+        /// This tracker refreshes fieldSelectionControl after each drag reorder so that view
+        /// reflects the new field order.
         /// </summary>
         class PrivateReorderTracker : ReorderTracker
         {
-            private readonly FieldSelectionControl tempView;
+            private readonly FieldSelectionControl fieldSelectionControl;
 
-            public PrivateReorderTracker(IReorderDropTarget underlying, GetModelDelegate getModel, FieldSelectionControl tempView)
+            public PrivateReorderTracker(IReorderDropTarget underlying, GetModelDelegate getModel, FieldSelectionControl fieldSelectionControl)
                  : base(underlying, getModel)
             {
-                this.tempView = tempView;
+                this.fieldSelectionControl = fieldSelectionControl;
             }
 
             public override void MoveItem(int sourceIndex, int targetIndex)
             {
                 base.MoveItem(sourceIndex, targetIndex);
                 // The base move runs first, so UpdateState sees the order after the move.
-                this.tempView.UpdateState();
+                this.fieldSelectionControl.UpdateState();
             }
         }
         #region Component Designer generated code
