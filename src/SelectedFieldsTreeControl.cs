@@ -422,7 +422,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 return;
             }
 
-            this.Model = (ISelectedFieldsModel)this._mapSecurityToFields[this._currentItem];
+            this.Model = selectedFields;
         }
 
         /// <summary>
@@ -486,7 +486,6 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 if (!(field is FieldInfoField))
                 {
                     item.ImageKey = PLAIN_BACKGROUND;
-                    iconsUsed = 0;
                     return;
                 }
 
@@ -702,7 +701,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             }
             else
             {
-                this.Model = (ISelectedFieldsModel)this._mapSecurityToFields[this.comboBoxSecurityItems.SelectedIndex];
+                this.Model = selectedFields;
             }
 
             this._currentItem = this.comboBoxSecurityItems.SelectedIndex;
