@@ -20,9 +20,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             if (disposing)
             {
                 if (_desktopProxy != null)
-                    ((System.IDisposable)_desktopProxy).Dispose();
+                    _desktopProxy.Dispose();
                 if (_favoriteFieldsProxy != null)
-                    ((System.IDisposable)_favoriteFieldsProxy).Dispose();
+                    _favoriteFieldsProxy.Dispose();
             }
             base.Dispose(disposing);
         }

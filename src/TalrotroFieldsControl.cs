@@ -13,7 +13,6 @@ using Talrotro.OfficeTools.FieldsSearchTool.Properties;
 using Talrotro.OfficeTools.DataModel.Charts;
 using System.Collections.Generic;
 using Talrotro.Util.Api.DataTypes;
-using System.Text;
 using NLog;
 using FieldInfo = Talrotro.Api.FavoriteFieldsProxyService.FieldInfo;
 
@@ -537,14 +536,14 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
         public void SetNewFilters(SortedList contentFilter, SortedList yellowKeys)
         {
-            TreeNodeCollection rooNodes = _categorizedFieldsTree.Nodes;
+            TreeNodeCollection rootNodes = _categorizedFieldsTree.Nodes;
             // The tree is still initializing when it is empty or its only root is the "Prime"
             // loading node that ClearSearchControls adds.
-            bool bIsIntializing = rooNodes.Count < 1 || rooNodes[0].Name == KEY_STATUS_LOADING;
+            bool bIsInitializing = rootNodes.Count < 1 || rootNodes[0].Name == KEY_STATUS_LOADING;
             bool bModelChanged = _multiYellowKeyPicker.SetAvailYellowKeysFieldTypesIfDiff(contentFilter, yellowKeys);
             // Chart paths always rebuild the tree, because SetNotFoundDisplay leaves the tree
             // untouched on those paths and a stale tree could otherwise remain.
-            if (bIsIntializing || bModelChanged || IsChartPath())// reset the search tree and list
+            if (bIsInitializing || bModelChanged || IsChartPath())// reset the search tree and list
             {
                 ClearSearchControls(true);
                 _searchState = new SearchState();
@@ -593,13 +592,13 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
         public void SetNewFilters(SortedList contentFilter, SortedList yellowKeys, bool isBest)
         {
-            TreeNodeCollection rooNodes = _categorizedFieldsTree.Nodes;
-            bool bIsIntializing = rooNodes.Count < 1 || rooNodes[0].Name == KEY_STATUS_LOADING;
+            TreeNodeCollection rootNodes = _categorizedFieldsTree.Nodes;
+            bool bIsInitializing = rootNodes.Count < 1 || rootNodes[0].Name == KEY_STATUS_LOADING;
             // Unlike the two-argument overload, this one does not force a reset for chart paths.
             // isBestCall is updated only when a reset happens here, and ResetBEstUI sets it again
             // straight after.
             bool bModelChanged = _multiYellowKeyPicker.SetAvailYellowKeysFieldTypesIfDiff(contentFilter, yellowKeys);
-            if (bIsIntializing || bModelChanged)// reset the search tree and list
+            if (bIsInitializing || bModelChanged)// reset the search tree and list
             {
                 ClearSearchControls(true);
                 _searchState = new SearchState();
@@ -765,7 +764,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 baseSearchSpec.customizationId = ChartsCustomizationId;
         }
 
-        private void DoFieldSearch(bool bStartAtBegining)
+        private void DoFieldSearch(bool bStartAtBeginning)
         {
 		    if(_multiYellowKeyPicker.CheckedFieldTypes == null ||
 			    _multiYellowKeyPicker.CheckedFieldTypes.Count == 0 ||
@@ -774,7 +773,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 			    _multiYellowKeyPicker.CheckedYellowKeys.Count == 0)
                 return;
 
-            if(bStartAtBegining)
+            if(bStartAtBeginning)
             {
                 // A new search restarts paging at offset 0; a continuation keeps the offset added
                 // up by FieldSearchCallback.
@@ -922,9 +921,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                     {
                         if (fieldInfo.Item is FieldLookupResponse)
                         {
-                            Talrotro.Api.FieldsProxy.FieldLookupResponse br2
-                                = (Talrotro.Api.FieldsProxy.FieldLookupResponse)fieldInfo.Item;
-                            IField field = ProcessFieldLookupResponse(br2);
+                            IField field = ProcessFieldLookupResponse((FieldLookupResponse)fieldInfo.Item);
                             if (field != null)
                                 fields.Add(field);
                         }
@@ -1126,8 +1123,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             // fetched. AfterExpand recognises it by its string Tag, so real child nodes must never
             // carry a string Tag.
             TreeNode dummyTreeNode = new TreeNode();
-            string strDummyTreeNode = "DummyExpansionNode";
-            dummyTreeNode.Tag = strDummyTreeNode;
+            dummyTreeNode.Tag = "DummyExpansionNode";
             catTreeNode.Nodes.Add(dummyTreeNode);
             TreeNodeCollection appendCollection;
             if (_searchState.CurrentRootNode == null)
@@ -1405,11 +1401,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             Rectangle rect = _marketDropDownButton.ClientRectangle;
             rect.Width = iButtonWidth;
 
-            StringBuilder strText = new StringBuilder();
             Graphics gp = e.Graphics;
             Font f = this.Font;
-            strText.Append(_rAssetClass);
-            TextRenderer.DrawText(gp, strText.ToString(), f, rect, _marketDropDownButton.ForeColor, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(gp, _rAssetClass, f, rect, _marketDropDownButton.ForeColor, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
 
             rect.X += iButtonWidth;
             rect.Width = iMiddleWidth;
@@ -1417,9 +1411,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
             rect.X += iMiddleWidth;
             rect.Width = iButtonWidth - 10;
-            strText.Length = 0;
-            strText.Append(_rFieldType);
-            TextRenderer.DrawText(gp, strText.ToString(), f, rect, _marketDropDownButton.ForeColor, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(gp, _rFieldType, f, rect, _marketDropDownButton.ForeColor, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter);
         }
 
         private void _multiYellowKeyPicker_MarketSectorsUpdated(object sender, EventArgs a)
@@ -1617,8 +1609,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             TreeNode TheNode = _categorizedFieldsTree.GetNodeAt(_currentMouseLocation);
             if (TheNode != null && TheNode.Tag is FieldIdentity)
             {
-                FieldIdentity _field = (FieldIdentity)TheNode.Tag;
-                NotifyAddFields(new FieldIdentityField(_field));
+                NotifyAddFields(new FieldIdentityField((FieldIdentity)TheNode.Tag));
             }
         }
 
