@@ -79,7 +79,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         /// Tree path of the last selected leaf, root first. It is set to null when a grouping node
         /// is picked, which makes later field-list updates do nothing.
         /// </summary>
-        private List<int> _lastIndicies = new List<int>();
+        private List<int> _lastIndices = new List<int>();
 
         #endregion
 
@@ -137,11 +137,11 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             if (model != null)
             {
                 var scens = model.AvailableScenarios;
-                foreach (var mscTypes in scens.MarketSectorCategory)
+                foreach (var category in scens.MarketSectorCategory)
                 {
-                    var node = new TreeNode(mscTypes.Name);
-                    node.Tag = mscTypes;
-                    UnpackFunctionScenarioTypeNodes(node, mscTypes.FunctionScenario);
+                    var node = new TreeNode(category.Name);
+                    node.Tag = category;
+                    UnpackFunctionScenarioTypeNodes(node, category.FunctionScenario);
                     treeViewScenarios.Nodes.Add(node);
                 }
             }
@@ -165,20 +165,20 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         /// </summary>
         private void UnpackFunctionScenarioTypeNodes(TreeNode node, FunctionScenarioType[] functionScenarios)
         {
-            foreach (var funcTypes in functionScenarios)
+            foreach (var functionScenario in functionScenarios)
             {
-                var child = new TreeNode(funcTypes.Name + " [" + funcTypes.Function + "]");         
-                if (funcTypes.Items[0] is BidAskScenarioType)
+                var child = new TreeNode(functionScenario.Name + " [" + functionScenario.Function + "]");         
+                if (functionScenario.Items[0] is BidAskScenarioType)
                 {
                     child.Nodes.Add("Bid");
                     child.Nodes.Add("Ask");
                 }
-                else if (funcTypes.Items[0] is FunctionScenarioType)
+                else if (functionScenario.Items[0] is FunctionScenarioType)
                 {
                     UnpackFunctionScenarioTypeNodes(child,
-                        Array.ConvertAll(funcTypes.Items, ToFunctionScenarioType));
+                        Array.ConvertAll(functionScenario.Items, ToFunctionScenarioType));
                 }
-                child.Tag = funcTypes.Items[0];
+                child.Tag = functionScenario.Items[0];
                 node.Nodes.Add(child);
             }            
         }
@@ -196,7 +196,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
                 model.ClearFieldList();
                 ClearFieldList();
                 _lastIsBid = null;
-                _lastIndicies = null;
+                _lastIndices = null;
                 return;
             }
 
@@ -237,9 +237,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             indices.Reverse();
 
             _lastIsBid = isBid;
-            _lastIndicies = indices;
+            _lastIndices = indices;
 
-            LoadReativeListView(model.GetFieldList(isBid,indices));
+            LoadReactiveListView(model.GetFieldList(isBid,indices));
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         /// no Tag, so both lists are disabled while one is shown. This keeps the double-click and
         /// selection handlers away from an untagged row.
         /// </summary>
-        private void LoadReativeListView(IField[] fields)
+        private void LoadReactiveListView(IField[] fields)
         {           
             ClearFieldList();
 
@@ -264,13 +264,13 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
             {
                 var mnemonicResult = new List<ListViewItem>();
 
-                foreach (var mnemonic in fields)
+                foreach (var field in fields)
                 {
-                    if (mnemonic is FieldInfoField)
+                    if (field is FieldInfoField)
                     {
-                        item = new ListViewItem(mnemonic.Description);
-                        item.Tag = mnemonic;
-                        item.ToolTipText = string.Format("{0} [{1}]", mnemonic.Description, mnemonic.Mnemonic);
+                        item = new ListViewItem(field.Description);
+                        item.Tag = field;
+                        item.ToolTipText = string.Format("{0} [{1}]", field.Description, field.Mnemonic);
                         mnemonicResult.Add(item);
                     }
                 }
@@ -306,7 +306,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         {
             WaitCallback callback = delegate
             {
-                if (_lastIndicies != null && _lastIndicies.Count > 0 && _currentOverridesList != null && id == overrideListUpdateModel.GetOverrideRequestId(overrides))
+                if (_lastIndices != null && _lastIndices.Count > 0 && _currentOverridesList != null && id == overrideListUpdateModel.GetOverrideRequestId(overrides))
                 {
                     _currentOverridesList = overrides;
                     listViewReactives_ItemSelectionChanged(this, null);
@@ -333,9 +333,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         {
             WaitCallback callback = delegate
             {
-                if (_lastIndicies != null && _lastIndicies.Count > 0)
+                if (_lastIndices != null && _lastIndices.Count > 0)
                 {
-                    LoadReativeListView(model.GetFieldList(_lastIsBid, _lastIndicies));
+                    LoadReactiveListView(model.GetFieldList(_lastIsBid, _lastIndices));
                 }
             };
 
@@ -366,13 +366,9 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
         {
             this.selectedFields.Clear();
 
-            IField field;
-
             foreach (ListViewItem selectedItem in selectedItems)
             {
-                field = (IField)selectedItem.Tag;
-
-                this.selectedFields.Add(field);
+                this.selectedFields.Add((IField)selectedItem.Tag);
             }
         }
 
