@@ -456,8 +456,8 @@ namespace Talrotro.OfficeTools.FieldsSearchTool {
                 // Tab, carriage return and line feed. Cells copied from a spreadsheet arrive
                 // tab-separated within a row and CR LF between rows. For example,
                 // "PX_LAST\tPX_OPEN\r\nVOLUME" splits into "PX_LAST", "PX_OPEN", "", "VOLUME".
-                Char[] seperators = asciiEncoding.GetChars(new Byte[] { 0x09, 0x0D, 0x0A });
-                String[] fldInfo = ((String)e.Data.GetData(typeof(String))).Split(seperators);
+                Char[] separators = asciiEncoding.GetChars(new Byte[] { 0x09, 0x0D, 0x0A });
+                String[] fldInfo = ((String)e.Data.GetData(typeof(String))).Split(separators);
 
                 // Get the mnemonics from the spreadsheet and add them to the
                 // selected fields panel.				

@@ -41,7 +41,7 @@ namespace Talrotro.OfficeTools.FieldsSearchTool
 
         #endregion
 
-        #region Constructructors
+        #region Constructors
 
         public FieldsSearchTool()
         {
